@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace CyControl
 {
-    class Commands
+    public class Commands
     {
         #region Created Variables
 

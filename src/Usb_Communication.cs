@@ -12,7 +12,7 @@ namespace CyControl
        /// the last Usb_connect. Usb_connect must run before any send or receive, otherwise myDevice
        /// is null.
        /// </summary>
-       class Usb_Communication
+       public class Usb_Communication
     {
         bool flag = true;
         static CyControlEndPoint CyControlEnd;
