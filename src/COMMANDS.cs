@@ -82,9 +82,12 @@ namespace CyControl
             string substr_cmd = command.Substring(0, i);
             int j = str.IndexOf('#');
             int k = str.IndexOf('!');
+            // An empty reply, or one without '#' followed by '!', is not a valid reply.
+            if (j < 0 || k < j)
+                return "Invalid String";
 
             // The payload passed to the checksum includes the '#', but CalculateChecksum stops
-            // before it. A reply without '#' or '!' makes these Substring calls throw.
+            // before it.
             val = str.Substring(0, j + 1);
             int len = k - (j + 1);
 

@@ -42,12 +42,12 @@ namespace CyControl
             myDevice = usbDevices[0] as CyUSBDevice;
 
             // Firmware is downloaded to external RAM only for devices that do not report the FX3
-            // streamer name. The cast assumes such a device is an FX2 device.
+            // streamer name. A device that is not an FX2 device reports a failed download.
             if (myDevice != null && (myDevice.FriendlyName == "Cypress FX3 USB StreamerExample Device") == false)
             {
 
                 CyFX2Device myFX2Device = myDevice as CyFX2Device;
-                firmwareLoaded = myFX2Device.LoadExternalRam(@"C:\Documents and Settings\Administrator\Desktop\user1\21-03-2019");
+                firmwareLoaded = myFX2Device != null && myFX2Device.LoadExternalRam(Properties.Settings.Default.Firmware_path);
                 
                 if (firmwareLoaded == true)
                 {
@@ -97,10 +97,9 @@ namespace CyControl
 
                 buffer = buff_response;
   
-                s = Encoding.ASCII.GetString(buffer);
-                // The whole 200-byte buffer is decoded and NULs are stripped, which leaves only
-                // the bytes the device filled when the buffer started zeroed. Stale bytes from a
-                // longer earlier reply can remain.
+                // Only the bytes this read received are decoded; a failed read gives an empty
+                // reply. NULs are stripped.
+                s = Encoding.ASCII.GetString(buffer, 0, bXferCompleted ? len : 0);
                 result = s.Replace("\0", string.Empty);
         }
 

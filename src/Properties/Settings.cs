@@ -27,6 +27,16 @@ namespace CyControl.Properties
             }
         }
 
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute(@"C:\Documents and Settings\Administrator\Desktop\user1\21-03-2019")]
+        public string Firmware_path
+        {
+            get
+            {
+                return ((string)(this["Firmware_path"]));
+            }
+        }
+
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public int Agc_flag

@@ -111,12 +111,18 @@ namespace CyControl.Tests
         {
             var usb = new Usb_Communication();
             byte[] buffer = null;
-            string reply = "";
+            string reply = "", stale = "";
+            usb.Send_Data("$FX2SHDR123#69!");
+            usb.Send_Command("$FX2GHDR#53!");
+            usb.Receive_response(ref buffer, ref reply);
             usb.Send_Data("$FX2SHDR1#59!");
             usb.Send_Command("$FX2GHDR#53!");
             usb.Receive_response(ref buffer, ref reply);
+            usb.Receive_response(ref buffer, ref stale);
 
             Assert.Equal("$FX2GHDR1#58!", reply);
+            // A read that gets nothing gives nothing, not the earlier reply.
+            Assert.Equal("", stale);
         }
 
         [Fact]
@@ -134,6 +140,8 @@ namespace CyControl.Tests
             Assert.Equal("$FX2GAEC7#57!", Properties.Settings.Default.Received_data);
             Assert.Equal("Invalid String", commands.funcToGetVal("$FX2GAEC#51!", "$FX2GAEC7#58!"));
             Assert.Equal("", commands.funcToGetVal("$FX2GAEC#51!", "$FX2GAGC12#61!"));
+            Assert.Equal("Invalid String", commands.funcToGetVal("$FX2GAEC#51!", ""));
+            Assert.Equal("Invalid String", commands.funcToGetVal("$FX2GAEC#51!", "$FX2GAEC7#57"));
         }
     }
 }
