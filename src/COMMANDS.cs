@@ -16,7 +16,7 @@ namespace CyControl
         public int btlsize;
         string FinalString;
         string FinalString1;
-        Usb_Communication u = new Usb_Communication();
+        Usb_Communication usb = new Usb_Communication();
 
         #endregion Created Variables
 
@@ -34,18 +34,17 @@ namespace CyControl
             {
             // The checksum covers the text from the first '$' up to but not including the first
             // '#'. The '$' is included, and any leading space is not.
-            int s = input.IndexOf("$");
-            int p = input.IndexOf("#") - s;
-            string checksum = input.Substring(s, p);
+            int start = input.IndexOf("$");
+            int length = input.IndexOf("#") - start;
+            string span = input.Substring(start, length);
 
-            string checksum1 = checksum;
-            byte[] Sum = System.Text.Encoding.ASCII.GetBytes(checksum1);
+            byte[] bytes = Encoding.ASCII.GetBytes(span);
 
             int sum = 0;
 
 
-            foreach (byte h in Sum)
-             sum += h;
+            foreach (byte b in bytes)
+             sum += b;
 
             csum = sum.ToString();
             // Only the first two decimal digits of the byte sum are kept. A sum of 734 gives "73",
@@ -91,9 +90,9 @@ namespace CyControl
             val = str.Substring(0, j + 1);
             int len = k - (j + 1);
 
-            // M is the value length. For command "$FX2GAEC#" (i = 8) and reply "$FX2GAEC120#..."
-            // (j = 11), M = 3 and the value is "120".
-            int M = j - (pos_charHash_cmd + 1);
+            // For command "$FX2GAEC#" (i = 8) and reply "$FX2GAEC120#..." (j = 11), valueLength = 3
+            // and the value is "120".
+            int valueLength = j - (pos_charHash_cmd + 1);
 
             csum_got = str.Substring(j + 1, len);
 
@@ -103,7 +102,7 @@ namespace CyControl
             {
                 if (str.Contains(substr_cmd))
                 {
-                    value = str.Substring(i, M);
+                    value = str.Substring(i, valueLength);
                 }
                 return value;
             }
@@ -123,7 +122,7 @@ namespace CyControl
 
        public void Set_AEC(ref string Command_data)
         {
-            u.Send_Command(Command_data);
+            usb.Send_Command(Command_data);
         }
 
         public void SET_AGC(ref string Command_data)
@@ -154,7 +153,7 @@ namespace CyControl
              // Replace acts on every "CS" in the string. Command data that contains "CS" would
              // also be overwritten by the checksum.
              Command = Command.Replace("CS", CalculateChecksum(Command));
-             u.Send_Command(Command);
+             usb.Send_Command(Command);
 
         }
 
@@ -162,7 +161,7 @@ namespace CyControl
         {
             string command = "$FX2SBLC" + Command_data + "#CS!";
             command = command.Replace("CS", CalculateChecksum(command));
-            u.Send_Command(command);
+            usb.Send_Command(command);
         }
 
         //------------------------------------------------------------------------------------------
@@ -173,7 +172,7 @@ namespace CyControl
             command = command.Replace("CS", CalculateChecksum(command));
 
 
-            u.Send_Command(command);
+            usb.Send_Command(command);
         }
         //--------------------------------------------------------------------------------
         public void Set_Normal_Operation()
@@ -181,21 +180,21 @@ namespace CyControl
             string Command = "$FX2SBNO#CS!";
 
             Command = Command.Replace("CS", CalculateChecksum(Command));
-            u.Send_Command(Command);
+            usb.Send_Command(Command);
         }
 
         public void Set_Row_Binning1()
         {
             string Command = "$FX2SBRB1#CS!";
             Command = Command.Replace("CS", CalculateChecksum(Command));
-            u.Send_Command(Command);
+            usb.Send_Command(Command);
         }
 
         public void Set_Row_Binning2()
         {
             string Command = "$FX2SBRB2#CS!";
              Command = Command.Replace("CS", CalculateChecksum(Command));
-            u.Send_Command(Command);
+            usb.Send_Command(Command);
         }
 
         public void Set_Col_Binning1()
@@ -203,14 +202,14 @@ namespace CyControl
             string Command = "$FX2SBCB1#CS!";
 
         Command = Command.Replace("CS", CalculateChecksum(Command));
-        u.Send_Command(Command);
+        usb.Send_Command(Command);
         }
 
         public void Set_Col_Binning2()
         {
             string Command = "$FX2SBCB2#CS!";
         Command = Command.Replace("CS", CalculateChecksum(Command));
-        u.Send_Command(Command);
+        usb.Send_Command(Command);
         }
 
 
@@ -219,14 +218,14 @@ namespace CyControl
             string Command = "$FX2SDGV" + Command_data + "#CS!";
 
             Command = Command.Replace("CS", CalculateChecksum(Command));
-            u.Send_Command(Command);
+            usb.Send_Command(Command);
         }
 
         public void Set_Default_Digital_Gain()
         {
             string Command = "$FX2SDGD#CS!";
              Command = Command.Replace("CS", CalculateChecksum(Command));
-             u.Send_Command(Command);
+             usb.Send_Command(Command);
         }
 
 
@@ -237,7 +236,7 @@ namespace CyControl
             string command = " $FX2SDTP"+ Command_data + "#CS!";
 
              command = command.Replace("CS", CalculateChecksum(command));
-             u.Send_Command(command);
+             usb.Send_Command(command);
             
         }
 
@@ -245,7 +244,7 @@ namespace CyControl
         {
             string command = "$FX2SHDR" + Command_data + "#CS!";
              command = command.Replace("CS", CalculateChecksum(command));
-            u.Send_Command(command);
+            usb.Send_Command(command);
         }
 
         #endregion Set Values
@@ -254,9 +253,9 @@ namespace CyControl
 
         public void Capture_Image()
         {
-            string IC = "$FX2CPTR#CS!";
-             IC = IC.Replace("CS", CalculateChecksum(IC));
-            u.Send_Command(IC);
+            string command = "$FX2CPTR#CS!";
+             command = command.Replace("CS", CalculateChecksum(command));
+            usb.Send_Command(command);
 
 
         }
@@ -267,16 +266,15 @@ namespace CyControl
         {
             string Command = "$FX2GAEC#CS!";
              Command = Command.Replace("CS", CalculateChecksum(Command));
-            string st = "";
-            u.Send_Command(Command);
-            u.Receive_response(ref Responsebuff, ref st);
+            string reply = "";
+            usb.Send_Command(Command);
+            usb.Receive_response(ref Responsebuff, ref reply);
 
     // These empty loops do no waiting that the code relies on. The reply has already been read by
     // Receive_response.
     for (int j = 0; j <= 1000; j++)
     { }
-            string finaltext = funcToGetVal(Command, st);
-             return finaltext;
+            return funcToGetVal(Command, reply);
         }
 
         public string GET_AGC()
@@ -284,13 +282,12 @@ namespace CyControl
             string Command = "$FX2GAGC#CS!";
 
             Command = Command.Replace("CS", CalculateChecksum(Command));
-            string st = "";
-            u.Send_Command(Command);
-            u.Receive_response(ref Responsebuff, ref st);
+            string reply = "";
+            usb.Send_Command(Command);
+            usb.Receive_response(ref Responsebuff, ref reply);
              for (int j = 0; j <= 1000; j++)
                  { }
-            string finaltext = funcToGetVal(Command, st);
-            return finaltext;
+            return funcToGetVal(Command, reply);
          
         }
 
@@ -299,48 +296,46 @@ namespace CyControl
             string Command = "$FX2GRNC#CS!";
 
            Command = Command.Replace("CS", CalculateChecksum(Command));
-           string st = "";
-           u.Send_Command(Command);
+           string reply = "";
+           usb.Send_Command(Command);
 
-           u.Receive_response(ref Responsebuff, ref st);
+           usb.Receive_response(ref Responsebuff, ref reply);
              for (int j = 0; j <= 1000; j++)
              { }
-             string finaltext = funcToGetVal(Command, st);
-             return finaltext;
+             return funcToGetVal(Command, reply);
           
         }
 
-        public string get_query_cmd(ref string FinalString11)
+        public string get_query_cmd(ref string query)
         {
             // Here the query text sits after '#', so the checksum covers only "$FX2GQ", and the
             // query text stays outside it.
-            string Command = "$FX2GQ#" + FinalString11 + "CS!";
+            string Command = "$FX2GQ#" + query + "CS!";
                 Command = Command.Replace("CS", CalculateChecksum(Command));
-            string st = "";
-           u.Send_Command(Command);
-           u.Receive_response(ref Responsebuff, ref st);
+            string reply = "";
+           usb.Send_Command(Command);
+           usb.Receive_response(ref Responsebuff, ref reply);
           
             for (int j = 0; j <= 1000; j++)
             { }
 
-            string finaltext = funcToGetVal(Command, st);
-            return finaltext;
+            return funcToGetVal(Command, reply);
 
         }
 
         #region Application_commands
         public void capture_image()
         {
-            string IC = " $FX2APPCREI#CS!";
-          string command=  IC.Replace("CS", CalculateChecksum(IC));
-        u.Send_Command(command);
+            string command = " $FX2APPCREI#CS!";
+          command = command.Replace("CS", CalculateChecksum(command));
+        usb.Send_Command(command);
 
         }
         public void Video_Mode()
         {
             string command = "$FX2APPVMODE#CS!";
             command=command.Replace("CS", CalculateChecksum(command));
-            u.Send_Command(command);
+            usb.Send_Command(command);
 
         }
 
@@ -349,7 +344,7 @@ namespace CyControl
             // The command has no "FX2", so its checksum field is sent empty, as "$RAWIMAGE#!".
             string command = "$RAWIMAGE#CS!";
             command=command.Replace("CS", CalculateChecksum(command));
-            u.Send_Command(command);
+            usb.Send_Command(command);
         }
 
         #endregion Application_commands
