@@ -43,13 +43,13 @@ namespace CyControl
 
             // Firmware is downloaded to external RAM only for devices that do not report the FX3
             // streamer name. A device that is not an FX2 device reports a failed download.
-            if (myDevice != null && (myDevice.FriendlyName == "Cypress FX3 USB StreamerExample Device") == false)
+            if (myDevice != null && myDevice.FriendlyName != "Cypress FX3 USB StreamerExample Device")
             {
 
                 CyFX2Device myFX2Device = myDevice as CyFX2Device;
                 firmwareLoaded = myFX2Device != null && myFX2Device.LoadExternalRam(Properties.Settings.Default.Firmware_path);
                 
-                if (firmwareLoaded == true)
+                if (firmwareLoaded)
                 {
                     MessageBox.Show("FW DWNLOAD SUCCESS");
                 }
@@ -70,10 +70,7 @@ namespace CyControl
 
         public void Send_Command(String command)
         {
-            int bytecount = command.Length;
-           
-            byte[] buffer = new byte[bytecount];
-            buffer = System.Text.Encoding.ASCII.GetBytes(command);
+            byte[] buffer = Encoding.ASCII.GetBytes(command);
             int len = buffer.Length;
             bulkEptOUT = myDevice.BulkOutEndPt;
             // Commands are written to endpoint index 1 and the OUT endpoint is reset after each
@@ -126,13 +123,11 @@ namespace CyControl
 
 
             bulkEptINdata = myDevice.EndPoints[2];
-            bool xfer;
-
-            xfer = false;
+            bool packetMode = false;
 
             // Image data is read from endpoint index 2 into the caller's buffer for up to len
             // bytes.
-            bXferCompleted = bulkEptINdata.XferData(ref buffer, ref len, xfer);
+            bXferCompleted = bulkEptINdata.XferData(ref buffer, ref len, packetMode);
 
                flag = false;
 
@@ -141,10 +136,7 @@ namespace CyControl
         /*This function used to send commands to the camera*/
         public void Send_Data(String command)
         {
-            int bytecount = command.Length;
-
-            byte[] buffer = new byte[bytecount];
-            buffer = System.Text.Encoding.ASCII.GetBytes(command);
+            byte[] buffer = Encoding.ASCII.GetBytes(command);
             int len = buffer.Length;
             bulkEptOUT = myDevice.BulkOutEndPt;
             bXferCompleted = myDevice.EndPoints[1].XferData(ref buffer, ref len);
